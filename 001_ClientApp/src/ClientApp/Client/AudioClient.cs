@@ -1,0 +1,161 @@
+using System;
+using ClientApp.Settings;
+using System.Net;
+using System.IO;
+using System.Net.Sockets;
+using System.Threading;
+using System.Diagnostics;
+using System.Windows.Forms;
+
+using ClientApp.Dialogs;
+using ClientApp.Client;
+using ClientApp.Logging;
+using ClientApp.Configuration;
+
+
+
+namespace ClientApp.Client
+{
+    public class AudioClient
+    {
+        public Socket cs;
+        public TcpClient tcp;
+        Stream stm;
+        String serverIp;
+        Thread clientThread;
+        public Thread audioListenerThread;
+
+        Process proc;
+
+        public AudioClient(String serverIp)
+        {
+            this.serverIp = serverIp;
+        }
+
+        public void onConnect()
+        {
+            try
+            {
+                tcp = new TcpClient();
+                try
+                {
+                    if (serverIp != null)
+                    {
+                        tcp.Connect(IPAddress.Parse(serverIp), 5559);
+                    }
+                }
+                catch (System.Net.Sockets.SocketException se)
+                {
+                    VOIPLogging.getInstance().WriteLog("Exception", se.Message + '\n' + se.StackTrace);
+
+                    tcp = null;
+                }
+                if (tcp.Connected)
+                {
+                    stm = tcp.GetStream();
+                    Console.WriteLine("Connected to Audio Server");
+                    clientThread = new Thread(listenServerMsgs);
+                    clientThread.Start();
+                }
+            }
+            catch (Exception e)
+            {
+                VOIPLogging.getInstance().WriteLog("Exception", e.Message + '\n' + e.StackTrace);
+            }
+        }
+
+        private void listenServerMsgs()
+        {
+            byte[] serverMsg = new byte[4];
+            while (tcp.Connected)
+            {
+                try
+                {
+                    stm.Read(serverMsg, 0, 4);
+                    int signal = BitConverter.ToInt32(serverMsg, 0);
+                    switch (signal)
+                    {
+                        case 1:
+                            break;
+               
+                    }
+                }
+                catch (Exception e)
+                {
+                    VOIPLogging.getInstance().WriteLog("Exception", e.Message + '\n' + e.StackTrace);
+                }
+            }
+        }
+        public void onDisConnect()
+        {
+            if(tcp != null)
+            {
+                byte[] reqMsg = new byte[4];
+                reqMsg[0] = (byte)0;
+                try
+                {
+                    sendMsg(0);
+                    Thread.Sleep(20);
+                    tcp.Client.Close();
+                    tcp.Close();
+                    tcp = null;
+                    clientThread.Abort();
+                    clientThread = null;
+                }
+                catch (Exception e)
+                {
+                    VOIPLogging.getInstance().WriteLog("Exception", e.Message + '\n' + e.StackTrace);
+                }
+            }
+        }
+
+        private void sendMsg(int signal)
+        {
+            try
+            {
+
+                if (signal == 0)
+                {
+                    byte[] msg = new byte[4];
+                    msg[0] = (byte)0;
+                    stm.Write(msg, 0, 4);
+                }
+   
+            }
+            catch (Exception e)
+            {
+                VOIPLogging.getInstance().WriteLog("Exception", e.Message + '\n' + e.StackTrace);
+            }
+        }
+        private void listenSound()
+        {
+            TextReader tr = new StreamReader(".config");
+            tr.ReadLine();
+            tr.ReadLine();
+            if (tr.ReadLine().Equals("True"))
+            {
+                audioListenerThread = new Thread(listenSound1);
+                audioListenerThread.Start();
+            }
+            else
+                sendMsg(0);
+            tr.Close();
+        }
+        public void listenSound1()
+        {
+            proc = new Process();
+            proc.EnableRaisingEvents = true;
+            proc.StartInfo.FileName = "DraleRenAudioClient.exe";
+            proc.StartInfo.Arguments = "6879";
+            proc.Start();
+        }
+
+        public void stopAudioRecieving()
+        {
+            if (proc != null)
+                proc.Kill();
+            audioListenerThread.Abort();
+            audioListenerThread = null;
+        }
+    }
+}
