@@ -7,10 +7,7 @@ using System.Threading;
 using System.Diagnostics;
 using System.Windows.Forms;
 
-using ClientApp.Dialogs;
 using ClientApp.Client;
-using ClientApp.Logging;
-using ClientApp.Configuration;
 
 
 

@@ -9,8 +9,6 @@ using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Collections;
 
-using ClientApp.Logging;
-using ClientApp.Connection;
 
 namespace ClientApp.Client
 {

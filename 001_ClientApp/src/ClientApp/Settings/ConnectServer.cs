@@ -1,5 +1,4 @@
 using System;
-using ClientApp.Configuration;
 using System.Net;
 using System.Net.Sockets;
 using System.Windows.Forms;
@@ -9,7 +8,6 @@ using System.Threading;
 
 using ClientApp.Client;
 using ClientApp.utility;
-using VOIPConfigurationLib;
 using DesktopDemo.Server.hook;
 using Client.Audio;
 

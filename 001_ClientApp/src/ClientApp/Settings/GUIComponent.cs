@@ -4,10 +4,7 @@ using System.Resources;
 
 using System.Windows.Forms;
 using ClientApp.Client;
-using ClientApp.Connection;
-using ClientApp.Connection.MicrosoftTerminalServer;
 
-using VOIP;
 
 
 namespace ClientApp.Settings
