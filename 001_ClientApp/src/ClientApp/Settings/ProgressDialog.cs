@@ -1,10 +1,56 @@
+using System.Drawing;
+using System.Threading;
+using System.Windows.Forms;
+
 namespace ClientApp.Settings
 {
-    // SHAPE: replaced by issue 8.
+    /// <summary>
+    /// A small window with the current step of the command-line logon. It runs its own message
+    /// loop on a thread of its own, so it stays drawn while the caller's thread sleeps.
+    /// </summary>
     public class ProgressDialog
     {
-        public void ShowProgress() { }
-        public void SetProgressLable(string text) { }
-        public void StopProgress() { }
+        private Form form;
+        private Label stepLabel;
+
+        public void ShowProgress()
+        {
+            ManualResetEvent shown = new ManualResetEvent(false);
+            Thread thread = new Thread(() =>
+            {
+                form = new Form();
+                stepLabel = new Label();
+                ProgressBar bar = new ProgressBar();
+                stepLabel.Location = new Point(12, 12);
+                stepLabel.Size = new Size(276, 20);
+                bar.Location = new Point(12, 40);
+                bar.Size = new Size(276, 18);
+                bar.Style = ProgressBarStyle.Marquee;
+                form.ClientSize = new Size(300, 72);
+                form.Controls.Add(stepLabel);
+                form.Controls.Add(bar);
+                form.FormBorderStyle = FormBorderStyle.FixedDialog;
+                form.ControlBox = false;
+                form.ShowInTaskbar = false;
+                form.StartPosition = FormStartPosition.CenterScreen;
+                form.Text = GUIComponent.GetProductName();
+                form.Shown += (s, e) => shown.Set();
+                Application.Run(form);
+            });
+            thread.IsBackground = true;
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            shown.WaitOne();
+        }
+
+        public void SetProgressLable(string text)
+        {
+            form.Invoke((MethodInvoker)delegate { stepLabel.Text = text; });
+        }
+
+        public void StopProgress()
+        {
+            form.Invoke((MethodInvoker)form.Close);
+        }
     }
 }
