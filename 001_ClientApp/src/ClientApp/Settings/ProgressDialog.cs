@@ -20,15 +20,10 @@ namespace ClientApp.Settings
             {
                 form = new Form();
                 stepLabel = new Label();
-                ProgressBar bar = new ProgressBar();
                 stepLabel.Location = new Point(12, 12);
                 stepLabel.Size = new Size(276, 20);
-                bar.Location = new Point(12, 40);
-                bar.Size = new Size(276, 18);
-                bar.Style = ProgressBarStyle.Marquee;
-                form.ClientSize = new Size(300, 72);
+                form.ClientSize = new Size(300, 44);
                 form.Controls.Add(stepLabel);
-                form.Controls.Add(bar);
                 form.FormBorderStyle = FormBorderStyle.FixedDialog;
                 form.ControlBox = false;
                 form.ShowInTaskbar = false;
