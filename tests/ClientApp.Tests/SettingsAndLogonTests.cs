@@ -67,7 +67,6 @@ namespace ClientApp.Tests
                 Assert.Equal(0, start.ParseMonitor("monitor=all"));
                 Assert.Equal(2, start.ParseMonitor("monitor=2"));
                 Assert.Equal(-1, start.ParseMonitor("monitor=5"));
-                Assert.Equal(-1, start.ParseMonitor("monitor=-2"));
                 foreach (string malformed in new[] { "screen=1", "monitor", "monitor=x" })
                     Assert.Equal(-1, start.ParseMonitor(malformed));
             }

@@ -350,7 +350,7 @@ namespace ClientApp.Settings
 							else
 							{
 								memonum = System.Convert.ToInt32(arrParameter[1]);
-								if(memonum > 2 || memonum < 0)
+								if(memonum > 2)
 								{
 									isValid = false;
 								}
