@@ -4,10 +4,10 @@ using System.Net;
 using System.IO;
 using System.Net.Sockets;
 using System.Threading;
-using System.Diagnostics;
 using System.Windows.Forms;
 
 using ClientApp.Client;
+using Client.Audio;
 
 
 
@@ -22,7 +22,8 @@ namespace ClientApp.Client
         Thread clientThread;
         public Thread audioListenerThread;
 
-        Process proc;
+        TcpClient sound;
+        public int soundPort;
 
         public AudioClient(String serverIp)
         {
@@ -53,6 +54,7 @@ namespace ClientApp.Client
                     Console.WriteLine("Connected to Audio Server");
                     clientThread = new Thread(listenServerMsgs);
                     clientThread.Start();
+                    listenSound();
                 }
             }
             catch (Exception e)
@@ -68,7 +70,8 @@ namespace ClientApp.Client
             {
                 try
                 {
-                    stm.Read(serverMsg, 0, 4);
+                    if (stm.Read(serverMsg, 0, 4) <= 0)
+                        break;
                     int signal = BitConverter.ToInt32(serverMsg, 0);
                     switch (signal)
                     {
@@ -80,6 +83,7 @@ namespace ClientApp.Client
                 catch (Exception e)
                 {
                     VOIPLogging.getInstance().WriteLog("Exception", e.Message + '\n' + e.StackTrace);
+                    break;
                 }
             }
         }
@@ -140,18 +144,23 @@ namespace ClientApp.Client
         }
         public void listenSound1()
         {
-            proc = new Process();
-            proc.EnableRaisingEvents = true;
-            proc.StartInfo.FileName = "DraleRenAudioClient.exe";
-            proc.StartInfo.Arguments = "6879";
-            proc.Start();
+            try
+            {
+                sound = new TcpClient(serverIp, soundPort);
+                AudioStreamer.getInstance().play(sound.GetStream());
+            }
+            catch (Exception e)
+            {
+                VOIPLogging.getInstance().WriteLog("Exception", e.Message + '\n' + e.StackTrace);
+            }
         }
 
         public void stopAudioRecieving()
         {
-            if (proc != null)
-                proc.Kill();
-            audioListenerThread.Abort();
+            if (sound != null)
+                sound.Close();
+            if (audioListenerThread != null)
+                audioListenerThread.Abort();
             audioListenerThread = null;
         }
     }

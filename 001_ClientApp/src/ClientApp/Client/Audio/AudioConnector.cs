@@ -1,12 +1,30 @@
+using ClientApp.Client;
+using WaveLib;
+
 namespace Client.Audio
 {
-    // SHAPE: replaced by issue 7.
+    /// <summary>
+    /// The in-process audio client: AudioClient's control channel, whose listenSound has the sound
+    /// stream played by AudioStreamer when the sound setting is on.
+    /// </summary>
     public class AudioConnector
     {
         private static AudioConnector instance = new AudioConnector();
-        public bool out_driver;
+        public bool out_driver = WaveNative.waveOutGetNumDevs() > 0;
+        private AudioClient client;
 
         public static AudioConnector getInstance() { return instance; }
-        public void StartAudioClient(string ip, int port) { }
+
+        public void StartAudioClient(string ip, int port)
+        {
+            // The client of an earlier connection stops first.
+            if (client != null)
+            {
+                client.onDisConnect();
+                client.stopAudioRecieving();
+            }
+            client = new AudioClient(ip) { soundPort = port };
+            client.onConnect();
+        }
     }
 }
