@@ -50,7 +50,8 @@ namespace VOIPPacketLib
 
         public void ClearArray()
         {
-            
+            container = new ArrayList();
+            packetIdentifier = 0;
         }
 
     }

@@ -207,6 +207,11 @@ namespace ClientApp.Settings
 		private void connBtn_Click(object sender, System.EventArgs e)
 		{	
 			string newip = ipCombo.Text;
+			if(newip.Trim().Length <= 0)
+			{
+				MessageBox.Show(this, "The server name specified is invalid.", "TelleRex VOIP Client.");
+				return;
+			}
 			bool isIP = true;
 			try
 			{
@@ -232,11 +237,6 @@ namespace ClientApp.Settings
 			// Reset before connecting and again after success, so a stale disconnect does not end
 			// the new session.
 			ClientMainDisplay.disconnected_flag = false;
-			if(newip.Trim().Length <= 0)
-			{
-				MessageBox.Show(this, "The server name specified is invalid.", "TelleRex VOIP Client.");
-				return;
-			}
 			
 			ClientMainDisplay form = new ClientMainDisplay();
 
