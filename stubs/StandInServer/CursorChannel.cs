@@ -57,6 +57,7 @@ namespace StandInServer
             {
             }
             client.Close();
+            desktop.AddEvent("cursor client left");
         }
 
         /// <summary>
