@@ -69,7 +69,9 @@ namespace ClientApp.Tests
             using (ClientMainDisplay display = new ClientMainDisplay())
             using (Form other = new Form())
             {
-                // As onConnect does, without the image server: read .config, open the event channel.
+                // As the start window and onConnect do, without the image server: a new session,
+                // .config read, the event channel open.
+                ClientMainDisplay.disconnected_flag = false;
                 BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
                 typeof(ClientMainDisplay).GetMethod("readFromConfigFile", flags).Invoke(display, null);
                 EventClient events = new EventClient("127.0.0.1", display);
