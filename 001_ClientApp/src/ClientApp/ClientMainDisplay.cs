@@ -660,8 +660,6 @@ namespace ClientApp
 
         private void pb1_MouseWheel(object sender, System.Windows.Forms.MouseEventArgs e)
         {
-            // Handled: the wheel is not passed on to the form, whose handler would send it again.
-            ((HandledMouseEventArgs)e).Handled = true;
             if (eventSender != null && prtEvent)
                 eventSender.MouseWheelMove(e.Delta);
         }
