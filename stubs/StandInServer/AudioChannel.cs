@@ -20,23 +20,10 @@ namespace StandInServer
 
         public static void Start(Desktop desktop)
         {
-            Listen(5559, client => Control(desktop, client));
-            Listen(6879, client => Stream(desktop, client));
+            Program.Listen(5559, client => Control(desktop, client));
+            Program.Listen(6879, client => Stream(desktop, client));
         }
 
-        static void Listen(int port, Action<TcpClient> serve)
-        {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, port);
-            listener.Start();
-            new Thread(() =>
-            {
-                for (;;)
-                {
-                    TcpClient client = listener.AcceptTcpClient();
-                    new Thread(() => serve(client)) { IsBackground = true }.Start();
-                }
-            }) { IsBackground = true }.Start();
-        }
 
         static void Control(Desktop desktop, TcpClient client)
         {

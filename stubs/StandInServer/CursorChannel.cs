@@ -20,16 +20,7 @@ namespace StandInServer
     {
         public static void Start(Desktop desktop)
         {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 5557);
-            listener.Start();
-            new Thread(() =>
-            {
-                while (true)
-                {
-                    TcpClient client = listener.AcceptTcpClient();
-                    new Thread(() => Serve(desktop, client)) { IsBackground = true }.Start();
-                }
-            }) { IsBackground = true }.Start();
+            Program.Listen(5557, client => Serve(desktop, client));
         }
 
         private static void Serve(Desktop desktop, TcpClient client)

@@ -21,16 +21,7 @@ namespace StandInServer
     {
         public static void Start(Desktop desktop)
         {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 5555);
-            listener.Start();
-            new Thread(() =>
-            {
-                while (true)
-                {
-                    TcpClient client = listener.AcceptTcpClient();
-                    new Thread(() => Serve(desktop, client)) { IsBackground = true }.Start();
-                }
-            }) { IsBackground = true }.Start();
+            Program.Listen(5555, client => Serve(desktop, client));
         }
 
         private static void Serve(Desktop desktop, TcpClient client)

@@ -16,28 +16,23 @@ namespace StandInServer
     {
         public static void Start(Desktop desktop)
         {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 5558);
-            listener.Start();
-            new Thread(() =>
+            Program.Listen(5558, client =>
             {
-                while (true)
+                using (client)
                 {
-                    using (TcpClient client = listener.AcceptTcpClient())
+                    try
                     {
-                        try
-                        {
-                            client.ReceiveTimeout = 10000;
-                            BinaryReader reader = new BinaryReader(client.GetStream());
-                            bool answer = Answer(desktop, reader.ReadByte(), reader);
-                            client.GetStream().WriteByte((byte)(answer ? 1 : 0));
-                        }
-                        catch (IOException e)
-                        {
-                            desktop.AddEvent("logon: " + e.Message);
-                        }
+                        client.ReceiveTimeout = 10000;
+                        BinaryReader reader = new BinaryReader(client.GetStream());
+                        bool answer = Answer(desktop, reader.ReadByte(), reader);
+                        client.GetStream().WriteByte((byte)(answer ? 1 : 0));
+                    }
+                    catch (IOException e)
+                    {
+                        desktop.AddEvent("logon: " + e.Message);
                     }
                 }
-            }) { IsBackground = true }.Start();
+            });
         }
 
         private static bool Answer(Desktop desktop, byte command, BinaryReader reader)

@@ -2,6 +2,8 @@
 // desktop is a picture it draws itself, and it serves the client's channels on this machine only.
 // Usage: mono StandInServer.exe [--size WIDTHxHEIGHT] [--user NAME --password PASSWORD]
 using System;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading;
 
 namespace StandInServer
@@ -30,6 +32,21 @@ namespace StandInServer
             AudioChannel.Start(desktop);
             Console.WriteLine("Stand-in server: desktop {0}x{1} on 127.0.0.1", desktop.Width, desktop.Height);
             Thread.Sleep(Timeout.Infinite);
+        }
+
+        /// <summary>Accepts clients on a TCP port of 127.0.0.1, each served on a thread of its own.</summary>
+        public static void Listen(int port, Action<TcpClient> serve)
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, port);
+            listener.Start();
+            new Thread(() =>
+            {
+                while (true)
+                {
+                    TcpClient client = listener.AcceptTcpClient();
+                    new Thread(() => serve(client)) { IsBackground = true }.Start();
+                }
+            }) { IsBackground = true }.Start();
         }
     }
 }
