@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 
@@ -23,7 +22,6 @@ namespace StandInServer
             Program.Listen(5559, client => Control(desktop, client));
             Program.Listen(6879, client => Stream(desktop, client));
         }
-
 
         static void Control(Desktop desktop, TcpClient client)
         {

@@ -1,7 +1,5 @@
 using System.IO;
-using System.Net;
 using System.Net.Sockets;
-using System.Threading;
 
 namespace StandInServer
 {
