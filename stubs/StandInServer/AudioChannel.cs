@@ -7,15 +7,16 @@ using System.Threading;
 namespace StandInServer
 {
     /// <summary>
+    /// Part of the stand-in for the remote computer.
     /// Sound: the control channel on TCP 5559 (4-byte ints, 0 = stop) and, on TCP 6879, a 440 Hz
     /// tone as raw PCM, 16-bit signed mono 22050 Hz, streamed in real time until the client says
-    /// stop or goes.
+    /// stop or disconnects, or goes.
     /// </summary>
     static class AudioChannel
     {
         const int Rate = 22050, Chunk = Rate / 20;
-        // Counts the stops: a stream plays until the next one.
-        static int stops;
+        // Counts the stops (and disconnects): a stream plays until the next one.
+        internal static int stops;
 
         public static void Start(Desktop desktop)
         {

@@ -10,6 +10,7 @@ using System.Windows.Forms;
 namespace StandInServer
 {
     /// <summary>
+    /// Part of the stand-in for the remote computer.
     /// TCP 5557: the desktop's cursor as BinaryFormatter objects, sent on connect and whenever the
     /// pointer crosses between the desktop's halves, unless suspended: on the left half a cross as a
     /// Cursor object, on the right half a square as an ArrayList [Icon, hotspot x, hotspot y].

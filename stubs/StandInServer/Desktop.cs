@@ -5,6 +5,7 @@ using System.Drawing;
 namespace StandInServer
 {
     /// <summary>
+    /// Part of the stand-in for the remote computer.
     /// What the channels share: the desktop picture, the session state and the last input events.
     /// </summary>
     class Desktop

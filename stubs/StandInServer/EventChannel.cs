@@ -5,6 +5,7 @@ using System.Threading;
 namespace StandInServer
 {
     /// <summary>
+    /// Part of the stand-in for the remote computer.
     /// UDP 5556: the client's 7-byte messages. Byte 0 is the kind; 16 is the start window's probe,
     /// answered with one byte: 0 while no session is logged in, 1 after.
     /// </summary>
@@ -80,6 +81,7 @@ namespace StandInServer
                     desktop.AddEvent("resume");
                     break;
                 case 10:
+                    Interlocked.Increment(ref AudioChannel.stops);
                     desktop.AddEvent("disconnect");
                     break;
                 default:

@@ -11,6 +11,7 @@ using VOIPPacketLib;
 namespace StandInServer
 {
     /// <summary>
+    /// Part of the stand-in for the remote computer.
     /// TCP 5555: the desktop as BinaryFormatter ImageContainer objects. On connect RESOLUTION and
     /// NFMONITOR (one monitor); then four times a second, unless suspended, the band with the clock
     /// and the events (the whole desktop first and after a full-update request), as UPDATEDATA and

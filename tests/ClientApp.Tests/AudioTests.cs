@@ -79,7 +79,12 @@ namespace ClientApp.Tests
                     Assert.Equal(0, s.GetStream().Read(new byte[1], 0, 1));
                 }
                 Accept(control).Close();
+                // The server ends the sound stream, as on a disconnect: the player stops.
                 Accept(sound).Close();
+                Thread.Sleep(500);
+                long length = new FileInfo(file).Length;
+                Thread.Sleep(500);
+                Assert.Equal(length, new FileInfo(file).Length);
             }
             finally
             {

@@ -48,7 +48,6 @@ namespace ClientApp.Client
         {
             using (TcpClient client = new TcpClient(ip, PORT))
             {
-                client.ReceiveTimeout = 10000;
                 BinaryWriter writer = new BinaryWriter(client.GetStream());
                 writer.Write(command);
                 foreach (string value in values)
