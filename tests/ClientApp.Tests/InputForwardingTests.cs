@@ -2,6 +2,7 @@ using System;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using ClientApp.Client;
 using DesktopDemo.Server.hook;
@@ -11,6 +12,9 @@ namespace ClientApp.Tests
 {
     public class InputForwardingTests
     {
+        [DllImport("user32.dll")]
+        private static extern int GetWindowLong(IntPtr hWnd, int nIndex);
+
         private static UdpClient Server()
         {
             UdpClient server = new UdpClient(new IPEndPoint(IPAddress.Loopback, 5556));
@@ -99,6 +103,24 @@ namespace ClientApp.Tests
                 Assert.Equal(new byte[] { 1, 0x41, 0x1E, 1, 0, 0, 0 }, Next(server));
                 Assert.Equal(new byte[] { 1, 0x41, 0x1E, 0, 0, 0, 0 }, Next(server));
                 Assert.Equal(10, Next(server)[0]);
+            }
+        }
+
+        [Fact]
+        public void CtrlShiftF2TakesBackTheClickThroughThatAHeldF1Set()
+        {
+            using (ClientMainDisplay display = new ClientMainDisplay())
+            {
+                display.Show();
+                // Ctrl, Shift, then F1 pressed and repeated while held, released; then F2 pressed.
+                display.KeyHandler(0x1D, 0x11, 0, 0, 0);
+                display.KeyHandler(0x2A, 0x10, 0, 0, 0);
+                display.KeyHandler(0x3B, 0x70, 0, 0, 0);
+                display.KeyHandler(0x3B, 0x70, 0, 0, 0);
+                Assert.Equal(0x20, GetWindowLong(display.Handle, -20) & 0x20);
+                display.KeyHandler(0x3B, 0x70, 1, 0, 0);
+                display.KeyHandler(0x3C, 0x71, 0, 0, 0);
+                Assert.Equal(0, GetWindowLong(display.Handle, -20) & 0x20);
             }
         }
     }

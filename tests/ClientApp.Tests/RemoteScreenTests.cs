@@ -39,6 +39,11 @@ namespace ClientApp.Tests
             return owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
         }
 
+        private static void Click(ClientMainDisplay display, string handler)
+        {
+            typeof(ClientMainDisplay).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(display, new object[] { null, EventArgs.Empty });
+        }
+
         private static ImagePacket Area(int x, int y, int width, int height, Color color)
         {
             Bitmap image = new Bitmap(width, height);
@@ -68,6 +73,13 @@ namespace ClientApp.Tests
                     ImageCanvas canvas = DisplayImage.getInstance().PbCanvas;
                     using (TcpClient client = server.AcceptTcpClient())
                     {
+                        // Suspend asks for a full update that does not come: it goes on all the same.
+                        Thread click = new Thread(() => Click(display, "suspend_Click")) { IsBackground = true };
+                        click.Start();
+                        Assert.True(click.Join(10000), "suspend still waits");
+                        Assert.True(display.bsuspendClicked);
+                        Click(display, "resume_Click");
+
                         Stream stream = client.GetStream();
                         ImageContainer packet = new ImageContainer();
                         packet.addResolution(640, 480);
@@ -119,7 +131,7 @@ namespace ClientApp.Tests
         }
 
         [Fact]
-        public void CursorClientSetsTheServersCursorUntilSuspendedOrStopped()
+        public void CursorClientSetsTheServersCursorUntilSuspendedStoppedOrEnded()
         {
             TcpListener server = new TcpListener(IPAddress.Loopback, 5557);
             server.Start();
@@ -149,6 +161,13 @@ namespace ClientApp.Tests
                         Thread reader = (Thread)Field(cursors, "cursorThread");
                         WaitFor(() => !reader.IsAlive);
                     }
+
+                    // The server ends the stream: the reader ends too.
+                    CursorClient ended = new CursorClient("127.0.0.1", display);
+                    ended.StartClient();
+                    server.AcceptTcpClient().Close();
+                    Thread endedReader = (Thread)Field(ended, "cursorThread");
+                    WaitFor(() => !endedReader.IsAlive);
                 }
             }
             finally

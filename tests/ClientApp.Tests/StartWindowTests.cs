@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using Microsoft.Win32;
 using System.Windows.Forms;
 using ClientApp.Settings;
 using Xunit;
@@ -28,6 +29,30 @@ namespace ClientApp.Tests
             finally
             {
                 File.Delete("HostList.txt");
+            }
+        }
+
+        [Fact]
+        public void AccelerationLevelGoesBackToTheDriversOwn()
+        {
+            const string driver = @"System\ClientAppTests\Video0";
+            // The video device map names the driver's key, which holds its own level, 1.
+            using (RegistryKey map = Registry.LocalMachine.CreateSubKey(@"HARDWARE\DEVICEMAP\VIDEO"))
+                map.SetValue(@"\Device\Video0", @"\Registry\Machine\" + driver);
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(driver))
+                key.SetValue("Acceleration.Level", 1, RegistryValueKind.DWord);
+            try
+            {
+                VideoSettings.getInstance().setAccelerationLevel(3);
+                Assert.Equal(1, Registry.LocalMachine.OpenSubKey(driver).GetValue("Acceleration.Level"));
+                VideoSettings.getInstance().resetRegistry();
+                Assert.Equal(1, Registry.LocalMachine.OpenSubKey(driver).GetValue("Acceleration.Level"));
+            }
+            finally
+            {
+                using (RegistryKey map = Registry.LocalMachine.CreateSubKey(@"HARDWARE\DEVICEMAP\VIDEO"))
+                    map.DeleteValue(@"\Device\Video0");
+                Registry.LocalMachine.DeleteSubKeyTree(@"System\ClientAppTests");
             }
         }
     }

@@ -581,7 +581,9 @@ namespace ClientApp
 
             // The scaled bitmap is made in memory, so it is re-encoded into the input's original
             // format unless the formats already match.
-            return ConvertBitmap(outputBmp, inputBmp.RawFormat);
+            Bitmap convertedBmp = ConvertBitmap(outputBmp, inputBmp.RawFormat);
+            outputBmp.Dispose();
+            return convertedBmp;
         }
 
         public Bitmap ConvertBitmap(Bitmap inputBmp, ImageFormat destFormat)
@@ -926,9 +928,9 @@ namespace ClientApp
                 
                 // This runs even if the opacity change throws. WS_EX_TRANSPARENT on a layered
                 // window lets mouse input fall through to the windows beneath. WinForms makes the
-                // form layered once Opacity is below 1. The style read here is kept in exstyle for
-                // StopEventFiltering.
-                exstyle = GetWindowLong(this.Handle, GWL_EXSTYLE);
+                // form layered once Opacity is below 1. The style read here, less the click-through
+                // bit that an earlier call may have set, is kept in exstyle for StopEventFiltering.
+                exstyle = GetWindowLong(this.Handle, GWL_EXSTYLE) & ~WS_EX_TRANSPARENT;
                 int transparentExstyle = exstyle | WS_EX_TRANSPARENT;
                 SetWindowLong(this.Handle, GWL_EXSTYLE, transparentExstyle);
                 
@@ -1007,9 +1009,10 @@ namespace ClientApp
                 }
                 eventSender.SendmeFullUpdate();
                 icImageCanvas.isFullScreenRepaintRequired = true;
-                // Waits on this thread, polling every 100 ms, until the canvas has the full frame
-                // requested above, so the picture left on screen while suspended is complete.
-                while (!icImageCanvas.isFullUpdateReceived)
+                // Waits on this thread, polling every 100 ms for at most 3 s, until the canvas has
+                // the full frame requested above, so the picture left on screen while suspended is
+                // complete.
+                for (int wait = 0; !icImageCanvas.isFullUpdateReceived && wait < 30; wait++)
                 {
                     System.Threading.Thread.Sleep(100);
                 }
@@ -1081,7 +1084,6 @@ namespace ClientApp
 
         private void ctrlAltDelKey_Click_1(object sender, System.EventArgs e)
         {
-            ToolTip toolTip = new ToolTip();
             toolTip.SetToolTip(ctrlAltDelKey, "Send 'Ctrl+Alt+Del' command");
             icImageCanvas.Focus();
             eventSender.sendCtrlAltDelMessage();
@@ -1140,7 +1142,6 @@ namespace ClientApp
             }
             if (this.WindowState == FormWindowState.Maximized || this.WindowState == FormWindowState.Normal)
             {
-                ToolTip toolTip = new ToolTip();
                 toolTip.SetToolTip(minimize, "Minimize");
                 icImageCanvas.Focus();
                 // suspend_Click disables disconnect, so this pair of conditions picks out a window

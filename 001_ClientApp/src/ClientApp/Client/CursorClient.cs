@@ -41,7 +41,7 @@ namespace ClientApp.Client
                     if (serverIp != null)
                     {
                         String[] ipAddress = serverIp.Split('.');
-                        if (ipAddress.Length == 3)
+                        if (ipAddress.Length == 4)
                             tcp.Connect(IPAddress.Parse(serverIp), 5557);
                         else
                             tcp.Connect(serverIp, 5557);
@@ -78,21 +78,25 @@ namespace ClientApp.Client
                     BinaryFormatter binFormat = new BinaryFormatter();
                     binFormat.Binder = new CursorBinder();
                     Object obj = (Object)binFormat.Deserialize(stm);
+                    Cursor cursor;
                     if ((obj.GetType().Name).Equals("Cursor"))
                     {
-                        wnd.Cursor = (Cursor)obj;
+                        cursor = (Cursor)obj;
                     }
                     else
                     {
                         ArrayList obj1 = (ArrayList)obj;
-                        wnd.Cursor = CreateCursor((Icon)obj1[0], (int)obj1[1], (int)obj1[2]);
+                        cursor = CreateCursor((Icon)obj1[0], (int)obj1[1], (int)obj1[2]);
                     }
+                    //The window's cursor is set on its own thread
+                    wnd.BeginInvoke((MethodInvoker)delegate { wnd.Cursor = cursor; });
                     Thread.Sleep(10);
                 }
                 catch (Exception er)
                 {
                     logging.WriteLog("Exception", er.Message + '\n' + er.StackTrace);
-                    if (!tcp.Connected)
+                    //A stream that the server ended reads as nothing while Connected stays true
+                    if (!tcp.Connected || (tcp.Client.Poll(0, SelectMode.SelectRead) && tcp.Available == 0))
                         break;
                 }
             }
@@ -137,9 +141,9 @@ namespace ClientApp.Client
             {
                 try
                 {
+                    tcp.Close();
                     if (cursorThread.IsAlive)
                         cursorThread.Abort();
-                    tcp.Close();
                 }
                 catch(Exception)
                 {

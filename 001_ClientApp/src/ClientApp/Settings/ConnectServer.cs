@@ -132,7 +132,9 @@ namespace ClientApp.Settings
 					byte[] receiveMsg = sendMsg;
 					try
 					{
-						// No receive timeout is set, so this waits until a reply arrives.
+						// Waits at most 5 seconds for the reply; a host that does not answer is
+						// reported as unresolved.
+						lSendingClient.Client.ReceiveTimeout = 5000;
 						receiveMsg = lSendingClient.Receive(ref ep);
 					}
 					catch (Exception lReceiveEx)
@@ -317,7 +319,7 @@ namespace ClientApp.Settings
 		}
 
 		/// <summary>
-		/// Accepts "monitor=all" as 0 and "monitor=N" as N, up to 2. For example, "Monitor=2" gives
+		/// Accepts "monitor=all" as 0 and "monitor=N" as N, from 0 to 2. For example, "Monitor=2" gives
 		/// 2, while "monitor=5", "screen=1" and "monitor" give -1. Text that is not a number is
 		/// caught and also gives -1.
 		/// </summary>
@@ -350,7 +352,7 @@ namespace ClientApp.Settings
 							else
 							{
 								memonum = System.Convert.ToInt32(arrParameter[1]);
-								if(memonum > 2)
+								if(memonum > 2 || memonum < 0)
 								{
 									isValid = false;
 								}

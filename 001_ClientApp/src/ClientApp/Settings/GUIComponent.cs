@@ -83,7 +83,7 @@ namespace ClientApp.Settings
             if (changeFlag)
             {
                 VideoSettings.refreshHardwareAcceleration();
-                changeRegistry(systemValue);
+                resetRegistry();
             }
         }
         public void resetRegistry()
@@ -103,6 +103,8 @@ namespace ClientApp.Settings
                 key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(driverRegistryPath);
 
                 String subKeyPath = (String)key.GetValue(@"\Device\Video0");
+                key.Close();
+                key = null;
                 subKeyPath = subKeyPath.Substring(subKeyPath.IndexOf("System"));
 
                 String rootRegistryKeyPath = @subKeyPath;
@@ -113,21 +115,27 @@ namespace ClientApp.Settings
             }
             catch (SystemException e)
             {
-                key.CreateSubKey("Acceleration.Level");
+                if (key != null)
+                    key.CreateSubKey("Acceleration.Level");
                 systemValue = 0;
                 Console.Write(e.StackTrace);
 
             }
             catch (Exception e)
             {
-                key.CreateSubKey("Acceleration.Level");
+                if (key != null)
+                    key.CreateSubKey("Acceleration.Level");
                 systemValue = 0;
                 Console.Write(e.StackTrace);
 
             }
             finally
             {
-                key.SetValue("Acceleration.Level", AccelerationLevel + "", Microsoft.Win32.RegistryValueKind.DWord);
+                if (key != null)
+                {
+                    key.SetValue("Acceleration.Level", AccelerationLevel + "", Microsoft.Win32.RegistryValueKind.DWord);
+                    key.Close();
+                }
                 noExceptionOccured = false;
             }
             return noExceptionOccured;
