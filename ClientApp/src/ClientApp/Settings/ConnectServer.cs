@@ -37,7 +37,7 @@ namespace ClientApp.Settings
 		private VoipAboutBox abtBox;
 
 		[DllImport("KeyboardHookDll.dll", EntryPoint = "InitializeHook")]
-		private static extern bool InitializeHook(uint thead_id,uint UpdateMsg,uint FullUpdate,uint PriorUpdate);
+		private static extern bool InitializeHook(uint thread_id,uint UpdateMsg,uint FullUpdate,uint PriorUpdate);
 
 		public ConnectServer(string[] args)
 		{
@@ -73,7 +73,7 @@ namespace ClientApp.Settings
 				string selectedHost = args[0];
 				try
 				{
-					IPAddress addr = IPAddress.Parse(args[0]);
+					IPAddress.Parse(args[0]);
 				}
 				catch(Exception e)
 				{
@@ -217,7 +217,7 @@ namespace ClientApp.Settings
 			bool isIP = true;
 			try
 			{
-				IPAddress addr = IPAddress.Parse(newip);
+				IPAddress.Parse(newip);
 			}
 			catch(Exception ex)
 			{
@@ -326,7 +326,7 @@ namespace ClientApp.Settings
 		public int ParseMonitor(string MonitorNumber)
 		{
             bool isValid = true;
-			int memonum = -1;
+			int monitor = -1;
             // In this build the argument is ignored and every monitor is used.
             if(VOIPConfiguration.getInstance().GABuild)
 			   MonitorNumber = "monitor=all";
@@ -346,13 +346,13 @@ namespace ClientApp.Settings
 						{
 							if(arrParameter[1].ToLower().Equals("all"))
 							{
-								memonum = 0;
+								monitor = 0;
 								isValid = true;
 							}
 							else
 							{
-								memonum = System.Convert.ToInt32(arrParameter[1]);
-								if(memonum > 2 || memonum < 0)
+								monitor = System.Convert.ToInt32(arrParameter[1]);
+								if(monitor > 2 || monitor < 0)
 								{
 									isValid = false;
 								}
@@ -379,7 +379,7 @@ namespace ClientApp.Settings
 				return -1;
 			} // if end
 
-			return memonum;
+			return monitor;
 			
 		} // func end
 		private void AddMessageFilter(ClientMainDisplay form){
@@ -450,7 +450,7 @@ namespace ClientApp.Settings
 		/// <summary>
 		/// Closing the start window always ends the process.
 		/// </summary>
-		private void FormClosing(object sender,System.Windows.Forms.FormClosedEventArgs e)
+		private void ConnectServer_FormClosed(object sender,System.Windows.Forms.FormClosedEventArgs e)
 		{
             Utils.ExitConsole();
 		}
@@ -572,7 +572,7 @@ namespace ClientApp.Settings
             this.Text = "Draleren PCoE";
             this.Load += new System.EventHandler(this.ConnectServer_Load);
             this.Shown += new System.EventHandler(this.ConnectServer_Shown);
-            this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.FormClosing);
+            this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.ConnectServer_FormClosed);
             ((System.ComponentModel.ISupportInitialize)(this.pictureBox1)).EndInit();
             this.ResumeLayout(false);
             this.PerformLayout();
