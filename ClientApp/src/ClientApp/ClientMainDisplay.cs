@@ -105,7 +105,7 @@ namespace ClientApp
         [DllImport("user32.dll", EntryPoint = "MapVirtualKey")]
         public static extern uint MapVirtualKey(uint uCode, uint uMapType);
         [DllImport("user32.dll")]
-        public static extern int GetSystemMetrics(int abc);
+        public static extern int GetSystemMetrics(int nIndex);
         [DllImport("kernel32.dll")] 
         static extern int GetCurrentThreadId();
         #endregion
@@ -200,7 +200,7 @@ namespace ClientApp
             this.ctrlAltDelKey.TabIndex = 26;
             this.ctrlAltDelKeyTool.SetToolTip(this.ctrlAltDelKey, "Send 'Ctrl+Alt+Del' command");
             this.ctrlAltDelKey.UseVisualStyleBackColor = false;
-            this.ctrlAltDelKey.Click += new System.EventHandler(this.ctrlAltDelKey_Click_1);
+            this.ctrlAltDelKey.Click += new System.EventHandler(this.ctrlAltDelKey_Click);
             // 
             // resume
             // 
@@ -303,12 +303,12 @@ namespace ClientApp
             this.Name = "ClientMainDisplay";
             this.Text = "DraleRen PCoE Client";
             this.MouseWheel += new System.Windows.Forms.MouseEventHandler(this.ClientMainDisplay_MouseWheel);
-            this.SizeChanged += new System.EventHandler(this.Form1_SizeChanged);
+            this.SizeChanged += new System.EventHandler(this.ClientMainDisplay_SizeChanged);
             this.Shown += new System.EventHandler(this.ClientMainDisplay_Shown);
-            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.Form1_FormClosing);
-            this.MouseMove += new System.Windows.Forms.MouseEventHandler(this.Form1_MouseMove);
+            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.ClientMainDisplay_FormClosing);
+            this.MouseMove += new System.Windows.Forms.MouseEventHandler(this.ClientMainDisplay_MouseMove);
             this.Scroll += new System.Windows.Forms.ScrollEventHandler(this.ClientMainDisplay_Scroll);
-            this.MouseDown += new System.Windows.Forms.MouseEventHandler(this.Form1_MouseDown);
+            this.MouseDown += new System.Windows.Forms.MouseEventHandler(this.ClientMainDisplay_MouseDown);
             this.Load += new System.EventHandler(this.ClientMainDisplay_Load);
             this.panel1.ResumeLayout(false);
             ((System.ComponentModel.ISupportInitialize)(this.pb1)).EndInit();
@@ -469,7 +469,7 @@ namespace ClientApp
             // transparency and the borderless layout before the window is hidden.
             this.Opacity = 1.0;
             // Set before WindowState changes below, because that change raises SizeChanged, and
-            // Form1_SizeChanged resumes only while this flag is false.
+            // ClientMainDisplay_SizeChanged resumes only while this flag is false.
             disconnected_flag = true;
             if (imgClient != null)
             {
@@ -603,7 +603,7 @@ namespace ClientApp
 
         #region Event Handlers
         
-        private void Form1_KeyUp(object sender, System.Windows.Forms.KeyEventArgs e)
+        private void ClientMainDisplay_KeyUp(object sender, System.Windows.Forms.KeyEventArgs e)
         { 
             if (kbEvent == true && bsuspendClicked == false)
             {
@@ -636,7 +636,7 @@ namespace ClientApp
         /// Coordinates from the form itself are sent as they are; only the canvas handlers scale
         /// them to server pixels.
         /// </summary>
-        private void Form1_MouseMove(object sender, System.Windows.Forms.MouseEventArgs e)
+        private void ClientMainDisplay_MouseMove(object sender, System.Windows.Forms.MouseEventArgs e)
         {
             if (eventSender != null && prtEvent)
             {
@@ -646,7 +646,7 @@ namespace ClientApp
 
         }
 
-        private void Form1_MouseDown(object sender, System.Windows.Forms.MouseEventArgs e)
+        private void ClientMainDisplay_MouseDown(object sender, System.Windows.Forms.MouseEventArgs e)
         {
             if (eventSender != null && prtEvent)
             {
@@ -823,11 +823,11 @@ namespace ClientApp
              }
              else if (isCtrlPressed && isShiftPressed && isAddPressed)
              {
-                 IncreaseOpacity();
+                 IncreaseTransparency();
              }
              else if (isCtrlPressed && isShiftPressed && isSubtractPressed)
              {
-                 DecreaseOpacity();
+                 DecreaseTransparency();
              }
              else if (kbEvent && !disconnected_flag && !bsuspendClicked)
              {
@@ -843,18 +843,17 @@ namespace ClientApp
                  {
                      extendedkey = true;
                  }
-                 // pressedRelease is true for a press, matching the true that Form1_KeyDown
-                 // passes.
+                 // pressedRelease is true for a press, matching the true that
+                 // ClientMainDisplay_KeyDown passes.
                  eventSender.sendKeyBoardMsg((byte)virtualKeyCode, (byte)keyCode, pressedRelease, extendedkey);
              }
          }
 
-        public void IncreaseOpacity()
+        public void IncreaseTransparency()
         {
             try
             {
-                double opacityInPercentage = 0;
-                opacityInPercentage = this.Opacity * 100;
+                double opacityInPercentage = this.Opacity * 100;
                 if (Math.Round(opacityInPercentage) > 0)
                 {
                     // Each call steps Opacity down 5 percentage points, for example 0.80 to 0.75;
@@ -878,13 +877,11 @@ namespace ClientApp
             }
         }
 
-        public void DecreaseOpacity()
+        public void DecreaseTransparency()
         {
             try
             {
-                double opacityInPercentage = 0;
-
-                opacityInPercentage = this.Opacity * 100;
+                double opacityInPercentage = this.Opacity * 100;
                 if (Math.Round(opacityInPercentage) < 100)
                 {
                     // Steps Opacity up 5 percentage points, for example 0.75 to 0.80, until it
@@ -908,7 +905,6 @@ namespace ClientApp
 
         public void StartEventFiltering()
         {
-            double opacityInPercentage = this.Opacity;
             try
             {
                 // Math.Round turns an Opacity in 0..1 into 0 or 1, and 0.5 rounds to 0. So the
@@ -967,7 +963,7 @@ namespace ClientApp
 
         #endregion
 
-        private void Form1_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e)
+        private void ClientMainDisplay_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e)
         {
             bool bshift = false;
             if (kbEvent == true && bsuspendClicked == false)
@@ -985,7 +981,7 @@ namespace ClientApp
             return icImageCanvas.Size;
         }
 
-        private void Form1_FormClosing(object sender, System.Windows.Forms.FormClosingEventArgs e)
+        private void ClientMainDisplay_FormClosing(object sender, System.Windows.Forms.FormClosingEventArgs e)
         {
             // A user close is cancelled, so the close button never shuts the window; closing for
             // other reasons, such as shutdown, goes ahead.
@@ -1082,7 +1078,7 @@ namespace ClientApp
             }
         }
 
-        private void ctrlAltDelKey_Click_1(object sender, System.EventArgs e)
+        private void ctrlAltDelKey_Click(object sender, System.EventArgs e)
         {
             toolTip.SetToolTip(ctrlAltDelKey, "Send 'Ctrl+Alt+Del' command");
             icImageCanvas.Focus();
@@ -1128,7 +1124,7 @@ namespace ClientApp
             this.WindowState = FormWindowState.Minimized;
         }
 
-        private void Form1_SizeChanged(object sender, System.EventArgs e)
+        private void ClientMainDisplay_SizeChanged(object sender, System.EventArgs e)
         {
             if (this.WindowState == FormWindowState.Normal)
             {
