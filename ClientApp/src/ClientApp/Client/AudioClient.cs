@@ -91,8 +91,6 @@ namespace ClientApp.Client
         {
             if(tcp != null)
             {
-                byte[] reqMsg = new byte[4];
-                reqMsg[0] = (byte)0;
                 try
                 {
                     sendMsg(0);
@@ -118,7 +116,7 @@ namespace ClientApp.Client
                 if (signal == 0)
                 {
                     byte[] msg = new byte[4];
-                    msg[0] = (byte)0;
+                    msg[0] = 0;
                     stm.Write(msg, 0, 4);
                 }
    
@@ -135,14 +133,14 @@ namespace ClientApp.Client
             tr.ReadLine();
             if (tr.ReadLine().Equals("True"))
             {
-                audioListenerThread = new Thread(listenSound1);
+                audioListenerThread = new Thread(playSound);
                 audioListenerThread.Start();
             }
             else
                 sendMsg(0);
             tr.Close();
         }
-        public void listenSound1()
+        public void playSound()
         {
             try
             {

@@ -77,7 +77,7 @@ namespace ClientApp.Client
                 {
                     BinaryFormatter binFormat = new BinaryFormatter();
                     binFormat.Binder = new CursorBinder();
-                    Object obj = (Object)binFormat.Deserialize(stm);
+                    Object obj = binFormat.Deserialize(stm);
                     Cursor cursor;
                     if ((obj.GetType().Name).Equals("Cursor"))
                     {
@@ -85,8 +85,8 @@ namespace ClientApp.Client
                     }
                     else
                     {
-                        ArrayList obj1 = (ArrayList)obj;
-                        cursor = CreateCursor((Icon)obj1[0], (int)obj1[1], (int)obj1[2]);
+                        ArrayList iconAndHotspot = (ArrayList)obj;
+                        cursor = CreateCursor((Icon)iconAndHotspot[0], (int)iconAndHotspot[1], (int)iconAndHotspot[2]);
                     }
                     //The window's cursor is set on its own thread
                     wnd.BeginInvoke((MethodInvoker)delegate { wnd.Cursor = cursor; });

@@ -107,8 +107,7 @@ namespace ClientApp.Settings
                 key = null;
                 subKeyPath = subKeyPath.Substring(subKeyPath.IndexOf("System"));
 
-                String rootRegistryKeyPath = @subKeyPath;
-                key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(rootRegistryKeyPath);
+                key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(subKeyPath);
 
                 systemValue = Int32.Parse(key.GetValue("Acceleration.Level") + "");
 
