@@ -36,16 +36,14 @@ namespace VOIPPacketLib
             BitConverter.GetBytes(x).CopyTo(byteArray, 0);
             BitConverter.GetBytes(y).CopyTo(byteArray, 2);
             container = byteArray;
-            // RESOLUTION is 0, so this tag and Enumpacket must stay in step if the enum is
-            // reordered.
-            packetIdentifier = 0;
+            packetIdentifier = (byte)Enumpacket.RESOLUTION;
         }
 
         public void addNoOfMonitors(byte monitors)
         {
             container = monitors;
-            // NFMONITOR is 1; container holds the count boxed as a byte.
-            packetIdentifier = 1;
+            // container holds the count boxed as a byte.
+            packetIdentifier = (byte)Enumpacket.NFMONITOR;
         }
 
         public void ClearArray()
